@@ -260,7 +260,7 @@ namespace dorvaRia {
                 data.Eng.UserDelete(UserID);
                 // The sync runs on the engine thread after a one-second pause, so Delete returns
                 // before the readers are updated.
-                Engine.eng.EngineThread(eng => {
+                Engine.eng.EngineThread.Invoke(eng => {
                     CrestronEnvironment.Sleep(1000);
                     eng.DeviceSync(0);
                 });

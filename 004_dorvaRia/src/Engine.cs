@@ -514,7 +514,7 @@ public class Engine : PBase
             DB.Save();
 
             var b = new CActivityItems(dev);
-            b.Add(ServerCmd.DeviceReboot, 0, 0, CDevice.ZERO_BUF, (blk, d) => blk.IsTReady());
+            b.Add(ServerCmd.SetStateReset, 0, 0, CDevice.ZERO_BUF, (blk, d) => blk.IsTReady());
             // Runs after the reboot reply. It detaches the device from its bus and stops its
             // thread, so nothing may be queued on this device after it.
             b.Add(new CActivityItem(d =>
@@ -583,7 +583,7 @@ public class Engine : PBase
                                                                     (byte)enc, 
                                                                     d.FSID, 
                                                                     d.Bus.MasterID, 
-                                                                    ServerCmd.TerminalCmd, 
+                                                                    ServerCmd.GetState, 
                                                                     trxid, 
                                                                     0, 
                                                                     CDevice.ZERO_BUF)), (blk,d) => blk.IsTReady());
@@ -597,7 +597,7 @@ public class Engine : PBase
                         {
                         dev.Actions = null;
                         var acts = new CActivityItems(dev);
-                        acts.Add(ServerCmd.RegisterWrite, (uint)RegistersAdr.ConfContact, 0, CDevice.CC, (blk, d) => blk.IsTReady());
+                        acts.Add(ServerCmd.SetModuleParm, (uint)RegistersAdr.ConfContact, 0, CDevice.CC, (blk, d) => blk.IsTReady());
                         acts.Add(d => d.SendReboot());
                         dev.Enqueue(acts);
                         }, false, "Engine.DeviceSetCC");
@@ -609,7 +609,7 @@ public class Engine : PBase
                         {
                         dev.Actions = null;
                         var acts = new CActivityItems(dev);
-                        acts.Add(ServerCmd.Key_Function, 0, 0, CDevice.ZERO_BUF, (blk ,d) => blk.TCmd != TerminalCmd.VersionModule ? CActivityResult.ERR : CActivityResult.OK_Next);
+                        acts.Add(ServerCmd.GetModuleVersion, 0, 0, CDevice.ZERO_BUF, (blk ,d) => blk.TCmd != TerminalCmd.VersionModule ? CActivityResult.ERR : CActivityResult.OK_Next);
                         dev.Enqueue(acts);
                         }, false, "Engine.DeviceGetState");
         }
@@ -853,7 +853,7 @@ public class Engine : PBase
             {
             var dev = Devices[devIx - 1];
             var ufr = GetUser(userID).GetUFR(finger);
-            dev.Enqueue(new CActivityItem(d => d.Send(ServerCmd.FingerprintDelete, ufr, 0, CDevice.ZERO_BUF), (blk, d) => blk.IsTReady()));
+            dev.Enqueue(new CActivityItem(d => d.Send(ServerCmd.RemoveUser, ufr, 0, CDevice.ZERO_BUF), (blk, d) => blk.IsTReady()));
             }
         catch (Exception e) { Utils.ErrorLogExceptionFormatted(e, "DeviceRemoveUser({0}, {1}, {2})", devIx, userID, finger); }
         }
@@ -969,7 +969,7 @@ public class Engine : PBase
             // example, days 0x7f, from 800 and to 1700 give 0x7F3206A4. The UserGetSchedule
             // console command unpacks it with the same shifts.
             var sc = ((usr.Mod.DaysFlag & 0xff) << 24) | ((usr.Mod.FromHHMM & 0xfff) << 12) | (usr.Mod.ToHHMM & 0xfff);
-            return sc;
+            return (uint)sc;
             }
         catch (Exception e) { Utils.ErrorLogExceptionFormatted(e, "UserGetSchedule({0})", userID); }
         return 0;

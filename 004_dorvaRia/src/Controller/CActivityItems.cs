@@ -1,6 +1,5 @@
 using dorvaRia.Model;
 using dorvaRia.Protocol;
-using dorvaRia.Structs;
 using Crestron.SimplSharp;
 using System;
 using System.Collections.Generic;
@@ -59,7 +58,7 @@ namespace dorvaRia.Controller
         {
             uint ufr = usr.GetUFR(13u);
             byte[] buf = Utils.ToBytesBig(rfid);
-            Add(ServerCmd.RFendcardSave, u1, ufr, buf, (blk, d) => {
+            Add(ServerCmd.SDKMain, u1, ufr, buf, (blk, d) => {
                 if (blk.IsTReady() == CActivityResult.ERR)
                 {
                     Utils.ErrorLogError("CActivityItems.AddSetRFID unexpected response from device!!!");
@@ -83,7 +82,7 @@ namespace dorvaRia.Controller
                 Engine.eng.OnEnrollChange(true, false, false);
                 // The two-byte value is passed as the card-read timeout in milliseconds, 30000
                 // here.
-                return d.Send(ServerCmd.RFendcardSave, 2u, ufr, BitConverter.GetBytes((ushort)30000));
+                return d.Send(ServerCmd.SDKMain, 2u, ufr, BitConverter.GetBytes((ushort)30000));
             }, (blk, d) => { //RFIDInfoRequest
                 // A reply for another user's record aborts the enrollment and clears the card
                 // state.
@@ -130,7 +129,7 @@ namespace dorvaRia.Controller
         {
             Add((CDevice d) => {
                 d.buffer = null; d.bufferIx = 0; d.DBRecs.Clear();
-                return d.Send(BlockCmd.Default, ServerCmd.DeviceUserSend, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.IsTReady() != CActivityResult.OK_Next)
                     return CActivityResult.ERR;
@@ -154,13 +153,13 @@ namespace dorvaRia.Controller
                     return CActivityResult.OK_Next;
                 // The block index sent is the byte offset divided by 204, the chunk size announced
                 // in the DeviceUserSend step, so offset 408 requests block 2.
-                return d.Send(ServerCmd.DeviceUserReply, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
+                return d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.CheckTCmdErr(TerminalCmd.Check) && d.NewBufferRecord((int)blk.Data2, blk.Buffer))
                 {
                     if (d.bufferIx < d.buffer.Length)
                     {
-                        d.Send(ServerCmd.DeviceUserReply, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
+                        d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
                         return CActivityResult.OK_Stay;
                     }
                     // Receiving more bytes than announced is treated as a failure rather than
@@ -283,7 +282,7 @@ namespace dorvaRia.Controller
                     if (rec.UFR.Raw == myufr)
                     {
                         Utils.LogDebug(string.Concat("Deleting ", rec.UFR));
-                        actions.Add(ServerCmd.DeviceUserDelete, rec.UFR.Raw, 0, ZERO_BUF,
+                        actions.Add(ServerCmd.RemoveUser, rec.UFR.Raw, 0, ZERO_BUF,
                             (blk, d0) => { return CActivityResult.OK_Next; }
                         );
                     }
@@ -293,7 +292,7 @@ namespace dorvaRia.Controller
                     }
                     else
                     {
-                        actions.Add(ServerCmd.DeviceUserDelete, rec.UFR.Raw, 0, ZERO_BUF,
+                        actions.Add(ServerCmd.RemoveUser, rec.UFR.Raw, 0, ZERO_BUF,
                             (blk, d0) => { return CActivityResult.OK_Next; }
                         );
                         Utils.LogDebug(string.Concat("Deleting ", rec.UFR));
@@ -341,7 +340,7 @@ namespace dorvaRia.Controller
                 }
                 Utils.LogDebug("Sending finger template to device bytes " + d.buffer.Length);
                 d.bufferIx = 0;
-                return d.Send(BlockCmd.Default, ServerCmd.DeviceUserSend, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.IsTReady() == CActivityResult.ERR)
                     return stopOnErr ? CActivityResult.ERR : CActivityResult.OK_Next;
@@ -376,7 +375,7 @@ namespace dorvaRia.Controller
             Add((CDevice d) => {
                 // The data2 value chooses single or triple-scan enrollment from the engine
                 // setting.
-                return d.Send(BlockCmd.Default, ServerCmd.DeviceUserSend, 204, Engine.eng.TripleEnroll != 0 ? ENROLL_TRIPLE : ENROLL_SINGLE, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, Engine.eng.TripleEnroll != 0 ? ENROLL_TRIPLE : ENROLL_SINGLE, ZERO_BUF);
             }, (blk, d) => {
                 return blk.IsTReady();
             });
@@ -385,7 +384,7 @@ namespace dorvaRia.Controller
                 // The timeout is set to 30 seconds because the user has to place the finger during
                 // this step.
                 d.SetNextTimeoutActivity(30000);
-                return d.Send(BlockCmd.Default, ServerCmd.FPAddRequest, ufr, (uint)Engine.eng.EnrollTimeoutMS, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.Enroll, ufr, (uint)Engine.eng.EnrollTimeoutMS, ZERO_BUF);
             }, (blk, d) => {
                 if (ufr != blk.Data1)
                 {
@@ -402,7 +401,7 @@ namespace dorvaRia.Controller
                 }
             });
             Add((CDevice d) => {
-                return d.Send(BlockCmd.Default, ServerCmd.ScanLiveFingerInfoRequest, ufr, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.GetFingerSize, ufr, 0, ZERO_BUF);
             }, (blk, d) => { //FPScanWithInfo
                 if (blk.TCmd.Value != TerminalCmd.FingerSize)
                     return err();
@@ -419,13 +418,13 @@ namespace dorvaRia.Controller
                 return CActivityResult.OK_Next;
             });
             Add((CDevice d) => {
-                return d.Send(ServerCmd.ScanLiveTransfer, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
+                return d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.CheckTCmdErr(TerminalCmd.FingerRecord) && d.NewBufferRecord((int)blk.Data2, blk.Buffer))
                 {
                     if (d.bufferIx < d.buffer.Length)
                     {
-                        d.Send(ServerCmd.ScanLiveTransfer, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
+                        d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
                         return CActivityResult.OK_Stay;
                     }
                     return usr.SaveFingerData(finger, d.buffer) ? CActivityResult.OK_Next : err();
@@ -466,7 +465,7 @@ namespace dorvaRia.Controller
 
         public void AddDeviceVersion()
         {
-            Add(ServerCmd.DeviceVersionRequest, 0xFFFF0000, 0, ZERO_BUF,
+            Add(ServerCmd.GetModuleVersion, 0xFFFF0000, 0, ZERO_BUF,
                 (blk, d) => {
                     if (blk.CheckTCmdErr(TerminalCmd.VersionModule))
                     {
@@ -484,17 +483,17 @@ namespace dorvaRia.Controller
 
         public void AddDeviceCommission()
         {
-            Add(ServerCmd.pollcommand, 0x124, 0, CDevice.CC,
+            Add(ServerCmd.SetModuleParm, 0x124, 0, CDevice.CC,
                 (blk, d) => { return blk.IsTReady(); });
             // A null handler makes the reboot step advance without waiting for a reply.
             Add((CDevice d) => { return d.SendReboot(); }, null);
-            Add(ServerCmd.SysSetMethod, 0u, 0, ZERO_BUF,
+            Add(ServerCmd.NewEncryption, 0u, 0, ZERO_BUF,
                 (blk, d) => { return blk.IsTReady(); });
             // One method-setting block is sent for each known encryption when encryption is
             // enabled.
             if (Engine.eng.ENCRYPT)
                 foreach (Encryption c in Encryption.Encryptions)
-                    Add(ServerCmd.SysSetMethod, c.ID, 0, c.GetMethod(),
+                    Add(ServerCmd.NewEncryption, c.ID, 0, c.GetMethod(),
                         (blk, d) => { return blk.IsTReady(); });
             AddDeviceVersion();
             Add(ServerCmd.DeviceBuzzerSet, 0, 0, ZERO_BUF,
@@ -506,7 +505,7 @@ namespace dorvaRia.Controller
         public void AddSetStateNormal()
         {
             Add((CDevice d) => {
-                return d.Send(BlockCmd.Default, ServerCmd.DeviceUserSend, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
             }, (blk, d) => {
                 return blk.IsTReady();
             });

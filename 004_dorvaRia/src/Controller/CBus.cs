@@ -178,7 +178,7 @@ namespace dorvaRia.Controller
             AbstractBlock abs = null;
 
             // no CBLKs waiting
-            if (CurDevice.DeviceFail > cNow || CurDevice.NextComm > cNow || !this.CurDevice.txQueue.TryToDequeue(ref abs))
+            if (CurDevice.DeviceFail > cNow || CurDevice.NextComm > cNow || !this.CurDevice.txQueue.TryToDequeue(out abs))
             {
                 this.CurDevice = null;
                 return;

@@ -87,6 +87,14 @@ namespace dorvaRia.Protocol {
 		CloseDownload = 25,
 		CheckFile = 9, // [0x0009]
 		Execute = 30, // [0x001E]
+		DeviceBuzzerSet = 60,
+	}
+
+	/// <summary>
+	/// Reader registers written with SetModuleParm.
+	/// </summary>
+	public enum RegistersAdr : uint {
+		ConfContact = 0x124,
 	}
 
 	/// <summary>
