@@ -176,7 +176,7 @@ namespace dorvaRia.Controller
 			StringBuilder sb = new StringBuilder();
 
 			sb.AppendFormat("{0} id[{1}] dev[{2}] RFID[{3}]", Mod.Name, Mod.UserID,
-				Utils.ToCSV(true, Engine.eng.Devices.Select(d => !Mod.Devices.Contains(d.Model.Serial)?0:1).ToArray()),
+				Utils.ToCSV(true, Engine.eng.Devices.Select(d => (object)(!Mod.Devices.Contains(d.Model.Serial)?0:1)).ToArray()),
 				Mod.RFID);
 			for (int i = 0; i < 11; i++)
 				if (Mod.Fingers[i] != null)
