@@ -178,7 +178,7 @@ namespace dorvaRia.Controller
             AbstractBlock abs = null;
 
             // no CBLKs waiting
-            if (CurDevice.DeviceFail > cNow || CurDevice.NextComm > cNow || !this.CurDevice.txQueue.TryToDequeue(out abs))
+            if (CurDevice.DeviceFail <= cNow || CurDevice.NextComm > cNow || !this.CurDevice.txQueue.TryToDequeue(out abs))
             {
                 this.CurDevice = null;
                 return;
@@ -198,7 +198,7 @@ namespace dorvaRia.Controller
             this.lastTX_cblk = cblk != null;
 
             // CBLK doesn't return a SHR if NoAnswer is set
-            if (!this.lastTX_cblk || (abs.BlockCmd & BlockCmd.NoAnswer) == 0)
+            if (!this.lastTX_cblk || (abs.BlockCmd & BlockCmd.NoAnswer) != BlockCmd.NoAnswer)
                 this.waitACK = Now.AddMilliseconds(this.lastTX_cblk ? 1000 : 200);
             else
             {
