@@ -12,6 +12,10 @@ namespace Host
     public class ModuleHost
     {
         public readonly SplusObject Module;
+        /// <summary>
+        /// The stand-in readers on the engine module's bus: TX$ goes to them, their frames come back on RX$.
+        /// </summary>
+        public readonly Readers.ReaderBus Bus;
         private readonly Dictionary<string, object> inputs = new Dictionary<string, object>();
         private readonly Dictionary<object, string> outputs = new Dictionary<object, string>();
 
@@ -30,11 +34,16 @@ namespace Host
                     break;
                 case "EKEYENGINE":
                     Module = new UserModule_EKEYENGINE_V2_4_1.UserModuleClass_EKEYENGINE_V2_4_1(module, "3", CrestronStringEncoding.eEncodingASCII);
+                    Bus = new Readers.ReaderBus(frame => Set("RX$", frame));
                     break;
                 default:
                     throw new ArgumentException("Unknown module " + module + ": AMLISTUPDN, AMSPINNER2HHMM or EKEYENGINE");
             }
-            Module.OutputChange = (signal, value) => onOutput(outputs[signal], value);
+            Module.OutputChange = (signal, value) =>
+            {
+                if (Bus != null && outputs[signal] == "TX$") Bus.Receive(value);
+                onOutput(outputs[signal], value);
+            };
             Module.LogosSplusInitialize();
 
             var fieldParameters = new Dictionary<string, UShortParameter>();

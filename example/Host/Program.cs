@@ -9,7 +9,7 @@ namespace Host
 {
     /// <summary>
     /// The start: loads one module, reads signal lines from standard input and prints every output
-    /// change. Usage: Host MODULE [NAME=value ...]
+    /// change. Usage: Host MODULE [NAME=value ...] [--reader SERIAL ...]
     /// </summary>
     public static class Program
     {
@@ -19,13 +19,15 @@ namespace Host
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("Usage: Host AMLISTUPDN|AMSPINNER2HHMM|EKEYENGINE [NAME=value ...]");
+                Console.Error.WriteLine("Usage: Host AMLISTUPDN|AMSPINNER2HHMM|EKEYENGINE [NAME=value ...] [--reader SERIAL ...]");
                 return 2;
             }
             var parameters = new Dictionary<string, ushort>();
-            foreach (var a in args.Skip(1))
+            var readers = new List<string>();
+            for (int i = 1; i < args.Length; i++)
             {
-                var kv = a.Split('=');
+                if (args[i] == "--reader") { readers.Add(args[++i]); continue; }
+                var kv = args[i].Split('=');
                 parameters[kv[0]] = ushort.Parse(kv[1]);
             }
 
@@ -41,6 +43,7 @@ namespace Host
                 fun64 = new dorvaRia.Fun64_cl();
                 fun64.CSFingerFun64 = (m0, m1) => print("Fun64_cl.CSFingerFun64 = " + m0 + " " + m1);
                 fun64.Init();
+                foreach (var serial in readers) host.Bus.Add(serial);
             }
 
             string line;
@@ -55,6 +58,7 @@ namespace Host
                 {
                     if (name == "wait") Thread.Sleep((int)(double.Parse(value, CultureInfo.InvariantCulture) * 1000));
                     else if (name == "fun64" && fun64 != null) fun64.TogFunctionMask(ushort.Parse(value));
+                    else if (name == "reader" && host.Bus != null) reader(host.Bus, value);
                     else host.Set(name, value);
                 }
                 catch (Exception e)
@@ -63,6 +67,18 @@ namespace Host
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// add SERIAL; N finger TEXT (a finger placed on reader N); N card NUMBER (a card shown).
+        /// </summary>
+        private static void reader(Readers.ReaderBus bus, string line)
+        {
+            var w = line.Split(new[] { ' ' }, 3);
+            if (w[0] == "add") bus.Add(w[1]);
+            else if (w[1] == "finger") bus.Readers[int.Parse(w[0]) - 1].Finger(w[2]);
+            else if (w[1] == "card") bus.Readers[int.Parse(w[0]) - 1].Card(ulong.Parse(w[2]));
+            else throw new ArgumentException("reader add SERIAL | reader N finger TEXT | reader N card NUMBER");
         }
 
         private static void print(string text)
