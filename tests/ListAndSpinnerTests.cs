@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -64,17 +62,13 @@ namespace Tests
         [Fact]
         public void SpinnerWarnsOnlyWhenMinutesDoNotDivideSixty()
         {
-            var err = Console.Error;
-            var captured = new StringWriter();
-            Console.SetError(captured);
-            try
+            using (var captured = new ConsoleCapture(true))
             {
                 new ModuleRun("AMSPINNER2HHMM", new Dictionary<string, ushort> { { "MMMINUTES", 15 } });
                 Assert.DoesNotContain("Cannot divide 60", captured.ToString());
                 new ModuleRun("AMSPINNER2HHMM", new Dictionary<string, ushort> { { "MMMINUTES", 7 } });
                 Assert.Contains("Cannot divide 60 by MMminutes parameter 7", captured.ToString());
             }
-            finally { Console.SetError(err); }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Host;
@@ -39,17 +40,58 @@ namespace Tests
 
         public void WaitFor(string name, object value, int seconds = 10)
         {
-            WaitFor(() => Last(name) == value.ToString(), name + " = " + value + " (last " + Last(name) + ")", seconds);
+            waitUntil(() => Last(name) == value.ToString(), () => name + " = " + value + " (last " + Last(name) + ")", seconds);
         }
 
         public static void WaitFor(Func<bool> condition, string what, int seconds = 10)
         {
+            waitUntil(condition, () => what, seconds);
+        }
+
+        private static void waitUntil(Func<bool> condition, Func<string> what, int seconds)
+        {
             var until = DateTime.Now.AddSeconds(seconds);
             while (!condition())
             {
-                Assert.True(DateTime.Now < until, "Timed out waiting for " + what);
+                Assert.True(DateTime.Now < until, "Timed out waiting for " + what());
                 Thread.Sleep(20);
             }
+        }
+    }
+
+    /// <summary>
+    /// What goes to standard output (or error) while it lives.
+    /// </summary>
+    public sealed class ConsoleCapture : IDisposable
+    {
+        private readonly bool error;
+        private readonly TextWriter old;
+        private readonly StringWriter text = new StringWriter();
+        private readonly TextWriter writer;
+
+        public ConsoleCapture(bool error = false)
+        {
+            this.error = error;
+            old = error ? Console.Error : Console.Out;
+            writer = TextWriter.Synchronized(text);
+            if (error) Console.SetError(writer);
+            else Console.SetOut(writer);
+        }
+
+        public override string ToString()
+        {
+            lock (writer) return text.ToString();
+        }
+
+        public void WaitFor(string part, int seconds = 10)
+        {
+            ModuleRun.WaitFor(() => ToString().Contains(part), "'" + part + "' on the console", seconds);
+        }
+
+        public void Dispose()
+        {
+            if (error) Console.SetError(old);
+            else Console.SetOut(old);
         }
     }
 }

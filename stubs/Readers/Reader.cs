@@ -45,6 +45,21 @@ namespace Readers
             FSID = (dnr * 53 + id) << 16 | snr | 0x30000000;
         }
 
+        /// <summary>
+        /// An enrolment runs: the next finger (or card) placed is enrolled.
+        /// </summary>
+        public bool Enrolling
+        {
+            get { lock (this) return enrolling != 0; }
+        }
+
+        private void enroll(uint ufr, bool card)
+        {
+            enrolling = ufr;
+            enrollingCard = card;
+            Console.WriteLine(string.Format("reader {0} enrolling a {1}", Number, card ? "card" : "finger"));
+        }
+
         private static Answer answer(TerminalCmd cmd, uint data1 = 0, uint data2 = 0, byte[] buffer = null)
         {
             return new Answer { Cmd = cmd, Data1 = data1, Data2 = data2, Buffer = buffer ?? new byte[1] };
@@ -96,8 +111,7 @@ namespace Readers
                             }
                         return answer(TerminalCmd.Ready);
                     case ServerCmd.Enroll:
-                        enrolling = data1;
-                        enrollingCard = false;
+                        enroll(data1, false);
                         return answer(TerminalCmd.Enrolling, data1);
                     case ServerCmd.GetFingerSize:
                         return answer(TerminalCmd.FingerSize, data1, Templates.ContainsKey(data1) ? (uint)Templates[data1].Length : 0);
@@ -110,8 +124,7 @@ namespace Readers
                     case ServerCmd.SDKMain:
                         if (data1 == (uint)SubCmdSdkMain.EnrollRFID)
                         {
-                            enrolling = data2;
-                            enrollingCard = true;
+                            enroll(data2, true);
                             return answer(TerminalCmd.Enrolling, data2);
                         }
                         var card = buffer.Aggregate(0ul, (n, b) => n << 8 | b);
