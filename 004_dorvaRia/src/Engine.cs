@@ -567,7 +567,7 @@ public class Engine : PBase
         else for (var j = newIx; j < devIx; j++) Devices[j].Model.DeviceIx = j + 1;
 
         dev.Model.DeviceIx = newIx;
-        DB.SortSave();
+        if (!DB.SortSave()) DB.Save();
         Devices.Sort((d1, d2) => d1.Model.DeviceIx.CompareTo(d2.Model.DeviceIx));
         }
 
