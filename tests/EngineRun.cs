@@ -49,15 +49,17 @@ namespace Tests
 
         /// <summary>
         /// A stored user: fingers maps a slot to its function mask, with the print TEXT "name-slot"
-        /// as its template file.
+        /// as its template file; crcs gives a slot the CRC a reader had for it.
         /// </summary>
-        public static object User(uint id, string name, string[] devices, Dictionary<int, ulong> fingers = null, ulong rfid = 0)
+        public static object User(uint id, string name, string[] devices, Dictionary<int, ulong> fingers = null, ulong rfid = 0, Dictionary<int, uint> crcs = null)
         {
             var slots = new object[11];
             foreach (var f in fingers ?? new Dictionary<int, ulong>())
             {
                 if (f.Key < 10) File.WriteAllBytes(Path.Combine(Dir, "-" + (id << 8 | (uint)f.Key << 4) + ".dat"), Reader.Print(name + "-" + f.Key));
-                slots[f.Key] = new { FunctionMask = (ushort)f.Value, FunctionMask1 = (ushort)(f.Value >> 16), FunctionMask2 = (ushort)(f.Value >> 32), DataLength = 512, Saved = DateTime.Now };
+                uint crc = 0;
+                if (crcs != null) crcs.TryGetValue(f.Key, out crc);
+                slots[f.Key] = new { FunctionMask = (ushort)f.Value, FunctionMask1 = (ushort)(f.Value >> 16), FunctionMask2 = (ushort)(f.Value >> 32), DataLength = 512, Saved = DateTime.Now, CRC = crc };
             }
             return new { Name = name, UserID = id, RFID1 = rfid >> 32, RFID2 = rfid & uint.MaxValue, DaysFlag = 127, AllDay = 1, Fingers = slots, Devices = devices };
         }
