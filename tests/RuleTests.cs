@@ -163,7 +163,8 @@ namespace Tests
         public void AKnownPrintLocksOffItsUsersReaderOrOutsideTheirDays()
         {
             EngineRun.Clean();
-            EngineRun.Store(one, EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 0, 1 } }), EngineRun.User(2, "BOB", new string[0]));
+            EngineRun.Store(one, EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 0, 1 } }),
+                EngineRun.User(2, "BOB", new string[0], new Dictionary<int, ulong> { { 0, 1 } }));
             using (var e = new EngineRun(EngineRun.Serial1))
             {
                 var r = e.Readers[0];
