@@ -88,7 +88,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts an enrolment for user 1 on the scan device 1: selection 1 to 10 a finger, 11 a card.
+        /// Starts an enrolment for user 1 on the scan device 1 (selection 1 to 10 a finger, 11 a card)
+        /// and waits until reader 1 enrolls.
         /// </summary>
         public void StartEnrolment(int selection)
         {
@@ -98,6 +99,7 @@ namespace Tests
             WaitFor("CURUSRFINGEROK", 1);
             Press("ENROLLFINGER");
             WaitFor(selection == 11 ? "CARDENROLLING_FB" : "FINGERENROLLING_FB", 1);
+            WaitFor(() => Readers[0].Enrolling, "the reader enrolling");
         }
 
         /// <summary>

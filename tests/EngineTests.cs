@@ -85,7 +85,6 @@ namespace Tests
             using (var e = new EngineRun(EngineRun.Serial1))
             {
                 e.StartEnrolment(1);
-                EngineRun.WaitFor(() => e.Readers[0].Enrolling, "the reader enrolling");
                 e.Readers[0].Finger("alice-0");
                 e.WaitFor("FINGERENROLLING_FB", 0, 30);
                 e.WaitFor("FINGERITEMS", 1);
@@ -107,7 +106,6 @@ namespace Tests
             {
                 e.StartEnrolment(11);
                 Assert.Null(e.Last("FINGERENROLLING_FB"));
-                EngineRun.WaitFor(() => e.Readers[0].Enrolling, "the reader enrolling");
                 e.Readers[0].Card(12345);
                 e.WaitFor("CARDENROLLING_FB", 0, 30);
                 Assert.Equal(12345ul, (ulong)EngineRun.Stored()["Users"][0]["RFID2"]);

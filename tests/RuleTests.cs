@@ -122,7 +122,6 @@ namespace Tests
             using (var e = new EngineRun(EngineRun.Serial1))
             {
                 e.StartEnrolment(11);                                   // for BOB, first in the list
-                EngineRun.WaitFor(() => e.Readers[0].Enrolling, "the reader enrolling");
                 e.Readers[0].Card(12345);
                 e.WaitFor("CARDENROLLING_FB", 0, 30);
                 EngineRun.WaitFor(() => e.Values("LOG_MUX").Any(l => l.Contains("RFID 12345 already assigned to user ALICE")), "the refusal in the log");
