@@ -64,9 +64,19 @@ namespace Tests
             return new { Name = name, UserID = id, RFID1 = rfid >> 32, RFID2 = rfid & uint.MaxValue, DaysFlag = 127, AllDay = 1, Fingers = slots, Devices = devices };
         }
 
+        /// <summary>
+        /// The data file, taken once its text parses: the engine truncates and rewrites it on each save.
+        /// </summary>
         public static JObject Stored()
         {
-            return JObject.Parse(File.ReadAllText(Path.Combine(Dir, "calleRioData.txt")));
+            JObject db = null;
+            WaitFor(() =>
+            {
+                try { db = JObject.Parse(File.ReadAllText(Path.Combine(Dir, "calleRioData.txt"))); }
+                catch (JsonReaderException) { }
+                return db != null;
+            }, "a whole data file", 5);
+            return db;
         }
 
         public readonly List<Reader> Readers;
