@@ -242,6 +242,13 @@ namespace Tests
                 e.Set("CMD$", "DeviceAdd 0 " + EngineRun.Serial2 + " Door2");
                 EngineRun.WaitFor(() => e.Readers[1].CouplingCode.Any(b => b != 0), "the added reader commissioned", 40);
                 Assert.Equal(2, EngineRun.Stored()["Devices"].Count());
+
+                e.Press("REFRESHDATA");
+                e.Set("SELECTDEVICE", 2);
+                e.Set("DEVICENAME_EDIT", "Gate");
+                e.WaitFor("CURDEVOK", 1);
+                e.Press("SAVEDEVICE");
+                EngineRun.WaitFor(() => (string)EngineRun.Stored()["Devices"][1]["Name"] == "Gate", "the new name");
             }
         }
 

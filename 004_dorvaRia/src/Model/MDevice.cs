@@ -13,6 +13,6 @@ namespace dorvaRia.Model
 
         public Int32 BusID { get; set; }
 
-        public String Lic { get; set; }
+        public String Lic { get; set; } = String.Empty;
     }
 }
