@@ -243,6 +243,34 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A loop that calls TryStart from its own thread when asked.
+        /// </summary>
+        private class Loop : dorvaRia.Controller.CThreadLoop
+        {
+            public volatile bool StartAgain;
+            public bool? StartedAgain;
+            public Loop() : base("test") { }
+            protected override void loop()
+            {
+                if (StartAgain) { StartAgain = false; StartedAgain = TryStart(); }
+            }
+        }
+
+        [Fact]
+        public void AThreadLoopRunsOnceHoweverOftenItIsStartedAndAStopHolds()
+        {
+            var loop = new Loop();
+            Assert.True(loop.TryStart());
+            Assert.False(loop.TryStart());                                  // before its thread runs
+            loop.StartAgain = true;                                         // from its own thread
+            EngineRun.WaitFor(() => loop.StartedAgain.HasValue, "the loop's own start");
+            Assert.False(loop.StartedAgain.Value);
+            loop.Stop();
+            System.Threading.Thread.Sleep(500);
+            Assert.False(loop.Running);
+        }
+
         [Fact]
         public void AnUnknownCommandPrintsTheHelpAndABadArgumentStopsOnlyItsCommand()
         {

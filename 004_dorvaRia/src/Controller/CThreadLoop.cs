@@ -15,15 +15,17 @@ namespace dorvaRia.Controller {
         public bool Running { get; private set; }
         public bool TryStart() {
             Exception ex = null;
-            bool ok = false;
+            bool ok = false, held = false;
             try {
-                // If the lock is free, no loop is running, so a new one is queued. The lock is
-                // released in finally so the new thread can take it.
-                ok = sLock.TryEnter();
-                if (ok) CrestronInvoke.BeginInvoke(cThread, null);
+                // If the lock is free and no loop is queued or running, a new one is queued.
+                // Running is set under the lock, so a second call before the new thread takes the
+                // lock, or a call from the loop's own thread, queues no second loop. The lock is
+                // released in finally, if it was taken, so the new thread can take it.
+                ok = (held = sLock.TryEnter()) && !Running;
+                if (ok) { Running = true; CrestronInvoke.BeginInvoke(cThread, null); }
                 else return false;
             } catch (Exception e) { Utils.ErrorLogException("CThreadLoop.TryStart " + Name, ex = e); }
-            finally { sLock.Leave(); }
+            finally { if (held) sLock.Leave(); }
             if (ex != null) throw ex;
             return ok;
         }
