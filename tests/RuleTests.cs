@@ -118,9 +118,11 @@ namespace Tests
         public void ACardTakenByAnotherUserIsRefused()
         {
             EngineRun.Clean();
-            EngineRun.Store(one, EngineRun.User(2, "BOB", one), EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 10, 1 } }, 12345));
+            EngineRun.Store(one, EngineRun.User(2, "BOB", one), EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 10, 1 } }, 12345),
+                EngineRun.User(3, "CAROL", one, null, 12345));         // repeats ALICE's card: dropped at load
             using (var e = new EngineRun(EngineRun.Serial1))
             {
+                e.WaitFor("USERITEMS", 2);
                 e.StartEnrolment(11);                                   // for BOB, first in the list
                 e.Readers[0].Card(12345);
                 e.WaitFor("CARDENROLLING_FB", 0, 30);

@@ -404,7 +404,10 @@ public class Engine : PBase
                         {
                         Utils.ErrorLogException("Engine.Load.Users.Add " + moduser.Name, e);
                         badUsers.Add(moduser);
-                        if (moduser.RFID != 0) RFIDs.Remove(moduser.RFID);
+                        // Only this user's own entries go: the ID or card it repeats stays with
+                        // the user loaded first.
+                        if (Users.TryGetValue(moduser.UserID, out CUser added) && added.Mod == moduser) Users.Remove(moduser.UserID);
+                        if (moduser.RFID != 0 && RFIDs.TryGetValue(moduser.RFID, out MUser owner) && owner == moduser) RFIDs.Remove(moduser.RFID);
                         changed = true;
                         }
                     }
