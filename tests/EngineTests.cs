@@ -117,11 +117,11 @@ namespace Tests
         public void FunctionMasksFollowAreSavedWithUniqueFunctionsAndAFingerIsDeleted()
         {
             EngineRun.Clean();
-            EngineRun.Store(one, EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 0, 1 }, { 3, 6 } }));
+            EngineRun.Store(one, EngineRun.User(1, "ALICE", one, new Dictionary<int, ulong> { { 0, 1 }, { 3, 6 } }, 777));    // a card with no record
             using (var e = new EngineRun())
             {
                 e.Set("SELECTUSER", 1);
-                e.WaitFor("FINGERITEMS", 2);
+                e.WaitFor("FINGERITEMS", 3);
                 e.Set("SELECTFINGER", 1);
                 e.WaitFor("FUNCTIONS_SET_FB", 1);
                 e.Set("FUNCTIONS_TOG", 2);
@@ -134,7 +134,7 @@ namespace Tests
                 Assert.Equal(2, (int)EngineRun.Stored()["Users"][0]["Fingers"][3]["FunctionMask"]);
 
                 e.Press("DELETEFINGER");
-                e.WaitFor("FINGERITEMS", 1);
+                e.WaitFor("FINGERITEMS", 2);
                 Assert.Equal(JTokenType.Null, EngineRun.Stored()["Users"][0]["Fingers"][0].Type);
                 Assert.False(File.Exists(Path.Combine(EngineRun.Dir, "-256.dat")));
             }

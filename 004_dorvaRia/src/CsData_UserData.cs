@@ -348,7 +348,9 @@ namespace dorvaRia {
                     if (i == FingerIx-1) continue;
                     var mfn =user.Mod.Fingers[Fingers[i].FingerID];
                     var cfn =Fingers[i];
-                    mfn.FunctionMask64 = cfn.FunctionMask64 &=notSaved;
+                    cfn.FunctionMask64 &=notSaved;
+                    // A card listed with no stored record has no model entry to clear.
+                    if (mfn != null) mfn.FunctionMask64 = cfn.FunctionMask64;
                     }
                 }
             Engine.eng.DB.Save();
