@@ -98,12 +98,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts an enrolment for user 1 on the scan device 1 (selection 1 to 10 a finger, 11 a card)
-        /// and waits until reader 1 enrolls.
+        /// Starts an enrolment for a user (1 the first in the list) on the scan device 1 (selection 1
+        /// to 10 a finger, 11 a card) and waits until reader 1 enrolls.
         /// </summary>
-        public void StartEnrolment(int selection)
+        public void StartEnrolment(int selection, int user = 1)
         {
-            Set("SELECTUSER", 1);
+            Set("SELECTUSER", user);
             Set("SCANDEVICE", 1);
             Set("SELECTENROLLFINGER", selection);
             WaitFor("CURUSRFINGEROK", 1);

@@ -101,7 +101,7 @@ namespace Tests
         public void ACardShownWhileEnrollingIsStoredForTheUser()
         {
             EngineRun.Clean();
-            EngineRun.Store(one, EngineRun.User(1, "ALICE", one));
+            EngineRun.Store(one, EngineRun.User(1, "ALICE", one), EngineRun.User(2, "BOB", one));
             using (var e = new EngineRun(EngineRun.Serial1))
             {
                 e.StartEnrolment(11);
@@ -110,6 +110,17 @@ namespace Tests
                 e.WaitFor("CARDENROLLING_FB", 0, 30);
                 Assert.Equal(12345ul, (ulong)EngineRun.Stored()["Users"][0]["RFID2"]);
                 EngineRun.WaitFor(() => e.Readers[0].Cards.ContainsKey(0x1D0) && e.Readers[0].Cards[0x1D0] == 12345, "the card on the reader", 30);
+
+                // Her card shown again stays hers; a new one frees the old one for BOB.
+                foreach (var (user, card) in new[] { (1, 12345ul), (1, 999ul), (2, 12345ul) })
+                {
+                    EngineRun.WaitFor(() => dorvaRia.Engine.eng.Devices[0].Actions == null, "the reader's sync", 30);
+                    e.StartEnrolment(11, user);
+                    e.Readers[0].Card(card);
+                    e.WaitFor("CARDENROLLING_FB", 0, 30);
+                }
+                Assert.Equal(new[] { 999ul, 12345ul }, EngineRun.Stored()["Users"].Select(u => (ulong)u["RFID2"]));
+                Assert.DoesNotContain(e.Values("LOG_MUX"), l => l.Contains("already assigned"));
             }
         }
 

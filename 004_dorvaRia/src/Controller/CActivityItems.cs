@@ -72,6 +72,7 @@ namespace dorvaRia.Controller
         {
             uint ufr = usr.GetUFR(13u);
             Func<CActivityResult> err = () => {
+                Engine.eng.RFIDs.Remove(usr.Mod.RFID);
                 usr.Mod.RFID = 0;
                 usr.Mod.Fingers[10] = null;
                 Engine.eng.OnEnrollChange(false, false, false);
@@ -100,9 +101,9 @@ namespace dorvaRia.Controller
                         ulong rfid = blk.ToUInt64Big(0, blk.Buffer);
                         if (rfid != 0)
                         {
-                            // One card may belong to only one user; a duplicate is logged and the
-                            // enrollment rolled back.
-                            if (Engine.eng.RFIDs.ContainsKey(rfid))
+                            // One card may belong to only one user; another user's card is logged
+                            // and the enrollment rolled back. The user's own card may be shown again.
+                            if (Engine.eng.RFIDs.ContainsKey(rfid) && Engine.eng.RFIDs[rfid] != usr.Mod)
                             {
                                 MUser u2 = Engine.eng.RFIDs[rfid];
                                 string m = string.Format("*** RFID {0} already assigned to user {1}", rfid, u2 == null ? "null" : u2.Name);
@@ -110,8 +111,10 @@ namespace dorvaRia.Controller
                                 Engine.eng.LogEntry(m);
                                 return err();
                             }
-                            Engine.eng.RFIDs.Add(rfid, usr.Mod);
+                            Engine.eng.RFIDs[rfid] = usr.Mod;
                         }
+                        // The card the user held before, if another, is no longer theirs.
+                        if (usr.Mod.RFID != rfid) Engine.eng.RFIDs.Remove(usr.Mod.RFID);
                         usr.Mod.RFID = rfid;
                         // Slot 10 holds the card entry, enabled with function mask 1.
                         usr.Mod.Fingers[10] = new MFinger() { FunctionMask64 = 1ul, Saved=Engine.Now };
