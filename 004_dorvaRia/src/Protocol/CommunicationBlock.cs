@@ -154,9 +154,9 @@ namespace dorvaRia.Protocol
 					((int)(rawTime >> 26) & 0x3F)+2000,
 					((int)(rawTime >> 22) & 0x0F),
 					((int)(rawTime >> 17) & 0x1F),
-					((int)(rawTime & 0xFFFF) / 3600),
-					((int)((rawTime & 0xFFFF) / 60) % 60),
-					((int)(rawTime & 0xFFFF) % 60));
+					((int)(rawTime & 0x1FFFF) / 3600),
+					((int)((rawTime & 0x1FFFF) / 60) % 60),
+					((int)(rawTime & 0x1FFFF) % 60));
 			} catch (ArgumentOutOfRangeException) {
 				return null;
 			}
@@ -204,7 +204,7 @@ namespace dorvaRia.Protocol
 			byte[] buffer = new byte[data.Length - 24];
 			Array.Copy(data, 24, buffer, 0, data.Length-24);
 
-			CommunicationBlock res = new CommunicationBlock(cmd, (byte)(data[4] | 0x7F), src, dest,
+			CommunicationBlock res = new CommunicationBlock(cmd, (byte)(data[4] & 0x7F), src, dest,
 				(TerminalCmd)data[15], data1, data2, buffer);
 			if (data[14] != res.GetCRC8())
 				throw new Exception(string.Format("CRC Error! Expected {0}, but was {1}", data[14], res.GetCRC8()));

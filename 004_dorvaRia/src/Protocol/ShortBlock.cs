@@ -38,8 +38,8 @@ namespace dorvaRia.Protocol
             UInt32 destID, srcID;
             AbstractBlock.addrFromRawData(data, out destID, out srcID);
 
-            // The fifth byte has its low 7 bits forced on before it is passed as the encryption.
-            return new ShortBlock((BlockCmd)data[3], (byte)(data[4] | 127), srcID, destID);
+            // The fifth byte, without the bit 7 that getByteArray sets, is the encryption.
+            return new ShortBlock((BlockCmd)data[3], (byte)(data[4] & 127), srcID, destID);
         }
 
     }
