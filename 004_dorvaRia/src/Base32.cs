@@ -52,16 +52,21 @@ namespace dorvaRia {
         }
 
         public byte[] ToBytes(string str) {
-            // 8 chars give 5 bytes, and any other length rounds up by one byte.
-            byte[] bitBuffer = new byte[str.Length * BIT_LEN / 8 + (str.Length % 8 == 0 ? 0 : 1)];
+            // 8 chars give 5 bytes; in a shorter last group the last char ends the last byte, so
+            // 2 chars give 1 byte.
+            byte[] bitBuffer = new byte[str.Length % 8 == 0 ? str.Length * BIT_LEN / 8 : (str.Length - 1) * BIT_LEN / 8 + 1];
             int dstIx = 0;
             int bitBuffer0 = 0;
             int bitsInBuffer = 0;
+            int left = str.Length;
 
             foreach (var b in str.ToUpper().ToCharArray().Select(b=>fromBase32[b])) {
 
-                bitBuffer0 = (bitBuffer0 << BIT_LEN) + b;
-                bitsInBuffer += BIT_LEN;
+                // ToString writes a partial group's leftover bits as the low bits of the last
+                // char, so that char holds just the bits the last byte still needs.
+                int bits = --left == 0 && str.Length % 8 != 0 ? 8 - bitsInBuffer : BIT_LEN;
+                bitBuffer0 = (bitBuffer0 << bits) + b;
+                bitsInBuffer += bits;
                 if (bitsInBuffer >= 8) {
                     bitsInBuffer -= 8;
                     bitBuffer[dstIx++] = (byte)(bitBuffer0 >> bitsInBuffer);
