@@ -248,7 +248,7 @@ namespace Tests
             {
                 e.Set("CMD$", "UserAdd Carol\rUserSetSchedule 1 62 800 1700\rUserGetSchedule 1\rUserList\rDeviceList");
                 console.WaitFor("days: 62 fromHHSS: 800 toHHSS: 1700");
-                console.WaitFor("carol id[1] dev[0] RFID[0]");
+                console.WaitFor("Carol id[1] dev[0] RFID[0]");
                 console.WaitFor("1: bus[0] ser[" + EngineRun.Serial1 + "] name[Door1]");
                 e.Set("CMD$", "DeviceAdd 0 " + EngineRun.Serial2 + " Door2");
                 EngineRun.WaitFor(() => e.Readers[1].CouplingCode.Any(b => b != 0), "the added reader commissioned", 40);

@@ -24,8 +24,10 @@ namespace dorvaRia
         {
             try
             {
-                // Input is lower-cased before lookup, matching the lower-cased keys stored by Add.
-                string cmd = string.IsNullOrEmpty(args) ? string.Empty : args.Trim().ToLower();
+                // Input is lower-cased before lookup, matching the lower-cased keys stored by Add;
+                // the argument keeps its case.
+                string line = string.IsNullOrEmpty(args) ? string.Empty : args.Trim();
+                string cmd = line.ToLower();
                 if (string.IsNullOrEmpty(cmd))
                 {
                     // An empty line runs the default action with an empty argument; Help is shown
@@ -42,7 +44,7 @@ namespace dorvaRia
 
                     CmdHlpAct hlpAct;
                     // Unknown subcommands show Help instead of failing.
-                    if (Cmds.TryGetValue(cm, out hlpAct)) hlpAct.Act(n == -1 ? string.Empty : cmd.Substring(n + 1).Trim());
+                    if (Cmds.TryGetValue(cm, out hlpAct)) hlpAct.Act(n == -1 ? string.Empty : line.Substring(n + 1).Trim());
                     else Help();
                 }
             }

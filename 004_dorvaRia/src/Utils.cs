@@ -48,7 +48,7 @@ namespace dorvaRia {
             if (items == null || items.Length == 0) return string.Empty;
             var sb = new StringBuilder();
             if (!first) sb.Append(",");
-            sb.Append(items[0].ToString());
+            sb.Append(items[0]);
             for (int i = 1; i < items.Length; i++)
                 sb.AppendFormat(",{0}", items[i]);
 
