@@ -81,9 +81,8 @@ namespace dorvaRia.Controller
             AddSetStateNormal();
             Add((CDevice d) => {
                 Engine.eng.OnEnrollChange(true, false, false);
-                // The two-byte value is passed as the card-read timeout in milliseconds, 30000
-                // here.
-                return d.Send(ServerCmd.SDKMain, 2u, ufr, BitConverter.GetBytes((ushort)30000));
+                // The two-byte value is passed as the card-read timeout in milliseconds.
+                return d.Send(ServerCmd.SDKMain, 2u, ufr, BitConverter.GetBytes(Engine.DEFAULT_ENROLL_TIMEOUT_MS));
             }, (blk, d) => { //RFIDInfoRequest
                 // A reply for another user's record aborts the enrollment and clears the card
                 // state.
@@ -132,7 +131,7 @@ namespace dorvaRia.Controller
         {
             Add((CDevice d) => {
                 d.buffer = null; d.bufferIx = 0; d.DBRecs.Clear();
-                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, Engine.BUFFER_SIZE, 0, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.IsTReady() != CActivityResult.OK_Next)
                     return CActivityResult.ERR;
@@ -154,15 +153,15 @@ namespace dorvaRia.Controller
                 // An empty database skips the transfer and leaves DBRecs empty.
                 if (d.buffer == null || d.buffer.Length == 0)
                     return CActivityResult.OK_Next;
-                // The block index sent is the byte offset divided by 204, the chunk size announced
-                // in the DeviceUserSend step, so offset 408 requests block 2.
-                return d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
+                // The block index sent is the byte offset divided by BUFFER_SIZE (204), the chunk
+                // size announced with SetStateNormal, so offset 408 requests block 2.
+                return d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / Engine.BUFFER_SIZE, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.CheckTCmdErr(TerminalCmd.Check) && d.NewBufferRecord((int)blk.Data2, blk.Buffer))
                 {
                     if (d.bufferIx < d.buffer.Length)
                     {
-                        d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / 204u, ZERO_BUF);
+                        d.Send(ServerCmd.DatabaseCheck, 0, (uint)d.bufferIx / Engine.BUFFER_SIZE, ZERO_BUF);
                         return CActivityResult.OK_Stay;
                     }
                     // Receiving more bytes than announced is treated as a failure rather than
@@ -229,13 +228,13 @@ namespace dorvaRia.Controller
                         // The 100-finger limit is shared across all users on this reader; reaching
                         // it stops adding fingers for the current user, and the loop condition
                         // stops later users too.
-                        for (int i = 0; i < 10 & totalFingers < 100; i++)
+                        for (int i = 0; i < 10 & totalFingers < Engine.MAX_FINGER_TEMPLATES; i++)
                         {
                             MFinger fng = usr.Mod.Fingers[i];
                             if (fng != null && fng.FunctionMask64 != 0)
                             {
                                 totalFingers++;
-                                if (totalFingers >= 100)
+                                if (totalFingers >= Engine.MAX_FINGER_TEMPLATES)
                                 {
                                     Utils.ErrorLogError("!!!ABORTING DEVICE SYNC. MAX FINGERS REACHED!!! " + totalFingers);
                                     break;
@@ -343,7 +342,7 @@ namespace dorvaRia.Controller
                 }
                 Utils.LogDebug("Sending finger template to device bytes " + d.buffer.Length);
                 d.bufferIx = 0;
-                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, Engine.BUFFER_SIZE, 0, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.IsTReady() == CActivityResult.ERR)
                     return stopOnErr ? CActivityResult.ERR : CActivityResult.OK_Next;
@@ -378,7 +377,7 @@ namespace dorvaRia.Controller
             Add((CDevice d) => {
                 // The data2 value chooses single or triple-scan enrollment from the engine
                 // setting.
-                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, Engine.eng.TripleEnroll != 0 ? ENROLL_TRIPLE : ENROLL_SINGLE, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, Engine.BUFFER_SIZE, Engine.eng.TripleEnroll != 0 ? ENROLL_TRIPLE : ENROLL_SINGLE, ZERO_BUF);
             }, (blk, d) => {
                 return blk.IsTReady();
             });
@@ -421,13 +420,13 @@ namespace dorvaRia.Controller
                 return CActivityResult.OK_Next;
             });
             Add((CDevice d) => {
-                return d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
+                return d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / Engine.BUFFER_SIZE, ZERO_BUF);
             }, (blk, d) => {
                 if (blk.CheckTCmdErr(TerminalCmd.FingerRecord) && d.NewBufferRecord((int)blk.Data2, blk.Buffer))
                 {
                     if (d.bufferIx < d.buffer.Length)
                     {
-                        d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / 204u, ZERO_BUF);
+                        d.Send(ServerCmd.GetFinger, ufr, (uint)d.bufferIx / Engine.BUFFER_SIZE, ZERO_BUF);
                         return CActivityResult.OK_Stay;
                     }
                     return usr.SaveFingerData(finger, d.buffer) ? CActivityResult.OK_Next : err();
@@ -508,7 +507,7 @@ namespace dorvaRia.Controller
         public void AddSetStateNormal()
         {
             Add((CDevice d) => {
-                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, 204, 0, ZERO_BUF);
+                return d.Send(BlockCmd.Default, ServerCmd.SetStateNormal, Engine.BUFFER_SIZE, 0, ZERO_BUF);
             }, (blk, d) => {
                 return blk.IsTReady();
             });

@@ -167,7 +167,7 @@ namespace dorvaRia.Controller
                 }
 
                 if (CurDevice.Report_timeouts == 0)
-                    CurDevice.NextComm = Now.AddMilliseconds(15000);
+                    CurDevice.NextComm = Now.AddMilliseconds(Engine.PRM_MAX_TIMEOUT_NEXT_TRY_MS);
 
                 this.CurDevice = null;
             }
@@ -199,7 +199,7 @@ namespace dorvaRia.Controller
 
             // CBLK doesn't return a SHR if NoAnswer is set
             if (!this.lastTX_cblk || (abs.BlockCmd & BlockCmd.NoAnswer) != BlockCmd.NoAnswer)
-                this.waitACK = Now.AddMilliseconds(this.lastTX_cblk ? 1000 : 200);
+                this.waitACK = Now.AddMilliseconds(this.lastTX_cblk ? Engine.RESPONCE_TIMEOUT_MS : Engine.RESPONCE_TIMEOUT_SHORT_MS);
             else
             {
                 CrestronConsole.PrintLine("[{0}]*** NO ANSWER EXPECTED ", CurDevice.Model.DeviceIx);
@@ -297,7 +297,7 @@ namespace dorvaRia.Controller
                                     if (this.CurDevice != null && this.CurDevice.FSID == srcId)
                                     {
                                         this.waitACK = DateTime.MinValue;
-                                        this.CurDevice.Report_timeouts = 10;
+                                        this.CurDevice.Report_timeouts = Engine.PRM_REPORT_TIMEOUTS;
                                         this.CurDevice.NextComm = DateTime.MinValue;
                                         this.CurDevice = null;
                                     }

@@ -73,7 +73,7 @@ namespace dorvaRia.Controller {
             if (dev.NextPoll > dev.Now) return;
             // Polls run at most every 800 ms. Queued actions are taken only while no action is
             // pending, so only one is in flight at a time.
-            dev.NextPoll = dev.Now.AddMilliseconds(800);
+            dev.NextPoll = dev.Now.AddMilliseconds(Engine.POLL_MS);
             while (dev.Actions == null && ActionQueue.TryToDequeue(out act)) {
                 dev.SetNextTimeoutActivity();
                 try { act(); } catch (Exception e) { Utils.ErrorLogException("CDeviceThread.loop.DequeuedAction", e); }
