@@ -1020,7 +1020,7 @@ public class Engine : PBase
                 {
                 dev.Enqueue(() =>
                     {
-                    dev.SendSetLed(0x1b, 0xc8);
+                    dev.SendSetLed(CDevice.LED_RED_RED, 0xc8);
                     });
                 Utils.ErrorLogError(message);
                 }
@@ -1061,7 +1061,7 @@ public class Engine : PBase
             {
             var dev = Devices[devIx - 1];
             // active 0 and non-zero pick different LED codes, both shown for 6000.
-            dev.Enqueue(()=>dev.SendSetLed(active == 0 ? (uint)0x0d : (uint)0x15, 6000));
+            dev.Enqueue(()=>dev.SendSetLed(active == 0 ? CDevice.LED_OFF_OFF : CDevice.LED_BLINK_BLINK, 6000));
             }, "Engine.SetRelayFB.SendSetLed({0}, {1})", devIx, active);
         }
     #endregion

@@ -58,7 +58,7 @@ namespace dorvaRia.Controller
         {
             uint ufr = usr.GetUFR(13u);
             byte[] buf = Utils.ToBytesBig(rfid);
-            Add(ServerCmd.SDKMain, u1, ufr, buf, (blk, d) => {
+            Add(ServerCmd.SDKMain, (uint)SubCmdSdkMain.SetRFID, ufr, buf, (blk, d) => {
                 if (blk.IsTReady() == CActivityResult.ERR)
                 {
                     Utils.ErrorLogError("CActivityItems.AddSetRFID unexpected response from device!!!");
@@ -82,7 +82,7 @@ namespace dorvaRia.Controller
             Add((CDevice d) => {
                 Engine.eng.OnEnrollChange(true, false, false);
                 // The two-byte value is passed as the card-read timeout in milliseconds.
-                return d.Send(ServerCmd.SDKMain, 2u, ufr, BitConverter.GetBytes(Engine.DEFAULT_ENROLL_TIMEOUT_MS));
+                return d.Send(ServerCmd.SDKMain, (uint)SubCmdSdkMain.EnrollRFID, ufr, BitConverter.GetBytes(Engine.DEFAULT_ENROLL_TIMEOUT_MS));
             }, (blk, d) => { //RFIDInfoRequest
                 // A reply for another user's record aborts the enrollment and clears the card
                 // state.
@@ -485,7 +485,7 @@ namespace dorvaRia.Controller
 
         public void AddDeviceCommission()
         {
-            Add(ServerCmd.SetModuleParm, 0x124, 0, CDevice.CC,
+            Add(ServerCmd.SetModuleParm, (uint)RegistersAdr.ConfContact, 0, CDevice.CC,
                 (blk, d) => { return blk.IsTReady(); });
             // A null handler makes the reboot step advance without waiting for a reply.
             Add((CDevice d) => { return d.SendReboot(); }, null);
@@ -512,7 +512,7 @@ namespace dorvaRia.Controller
                 return blk.IsTReady();
             });
             Add((CDevice d) => {
-                return d.SendSetLed(13u, 0u);
+                return d.SendSetLed(CDevice.LED_OFF_OFF, 0u);
             });
         }
 

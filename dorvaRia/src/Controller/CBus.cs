@@ -262,9 +262,9 @@ namespace dorvaRia.Controller
 
                     foreach (byte b in str.ToCharArray().Select(c => (byte)c))
                     {
-                        if (b == 0x02 || this.bufLen == 0)
+                        if (b == AbstractBlock.BlockStartByte || this.bufLen == 0)
                         {
-                            if (b == 0x02)
+                            if (b == AbstractBlock.BlockStartByte)
                             {
                                 this.buf[0] = b;
                                 this.bufLen = 1;
@@ -280,7 +280,7 @@ namespace dorvaRia.Controller
 
                             this.buf[this.bufLen++] = b;
 
-                            if (b == 0x03)
+                            if (b == AbstractBlock.BlockEndByte)
                             {
                                 if (this.bufLen < 15)
                                 {
@@ -334,26 +334,26 @@ namespace dorvaRia.Controller
 
             var sr = this.msCompress.Reset();
 
-            sr.WriteByte(0x02);
+            sr.WriteByte(AbstractBlock.BlockStartByte);
 
             sr.Write(data, 0, ix);
 
             for (ix = 14; ix < data.Length; ix++)
             {
-                if (data[ix] == 0x02 || data[ix] == 0x03 || data[ix] == 0x3F)
+                if (data[ix] == AbstractBlock.BlockStartByte || data[ix] == AbstractBlock.BlockEndByte || data[ix] == AbstractBlock.BlockEscapeByte)
                 {
                     byte len = 1;
 
                     while ((ix + len < data.Length) && data[ix + len] == data[ix] && len < 0x3F)
                         len++;
 
-                    sr.WriteByte(0x3F);
+                    sr.WriteByte(AbstractBlock.BlockEscapeByte);
 
                     switch (data[ix])
                     {
-                        case 0x02: sr.WriteByte((byte)(len | 0x40)); break;
-                        case 0x03: sr.WriteByte((byte)(len | 0x80)); break;
-                        case 0x3F: sr.WriteByte((byte)(len | 0xC0)); break;
+                        case AbstractBlock.BlockStartByte: sr.WriteByte((byte)(len | 0x40)); break;
+                        case AbstractBlock.BlockEndByte: sr.WriteByte((byte)(len | 0x80)); break;
+                        case AbstractBlock.BlockEscapeByte: sr.WriteByte((byte)(len | 0xC0)); break;
                     }
 
                     ix += len - 1;
@@ -365,7 +365,7 @@ namespace dorvaRia.Controller
                     while ((ix + len < data.Length) && len < 0x3F && data[ix + len] == data[ix])
                         len++;
 
-                    sr.WriteByte(0x3F);
+                    sr.WriteByte(AbstractBlock.BlockEscapeByte);
 
                     sr.WriteByte(len);
                     sr.WriteByte(data[ix]);
@@ -376,7 +376,7 @@ namespace dorvaRia.Controller
                     sr.WriteByte(data[ix]);
             }
 
-            sr.WriteByte(0x03);
+            sr.WriteByte(AbstractBlock.BlockEndByte);
 
             var arr = sr.ToChar();
 

@@ -99,7 +99,7 @@ namespace dorvaRia.Controller {
                 // one-at-a-time action path.
                 if (dev.NextResetLed < DateTime.Now) {
                     dev.NextResetLed_set();
-                    ActionQueue.Enqueue(()=>dev.SendSetLed(13, 0));
+                    ActionQueue.Enqueue(()=>dev.SendSetLed(CDevice.LED_OFF_OFF, 0));
                 }
                 dev.CanPoll = false;
                 dev.SendGetState(false);

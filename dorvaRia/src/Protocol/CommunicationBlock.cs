@@ -201,8 +201,8 @@ namespace dorvaRia.Protocol
 			addrFromRawData(data, out dest, out src);
 			uint data1 = (uint)(data[16] | (data[17] << 8) | (data[18] << 16) | (data[19] << 24));
 			uint data2 = (uint)(data[20] | (data[21] << 8) | (data[22] << 16) | (data[23] << 24));
-			byte[] buffer = new byte[data.Length - 24];
-			Array.Copy(data, 24, buffer, 0, data.Length-24);
+			byte[] buffer = new byte[data.Length - BUFFER_START_INDEX];
+			Array.Copy(data, BUFFER_START_INDEX, buffer, 0, data.Length - BUFFER_START_INDEX);
 
 			CommunicationBlock res = new CommunicationBlock(cmd, (byte)(data[4] & 0x7F), src, dest,
 				(TerminalCmd)data[15], data1, data2, buffer);
