@@ -195,12 +195,12 @@ namespace Tests
                 var dev = Engine.eng.Devices[0];
                 var buffer = new byte[] { 2, 3, 0x3F, 0x3F, 7, 7, 7, 7, 7, 2, 2, 2, 0, 1 };
                 var blk = new CommunicationBlock(BlockCmd.Default, 0, 0xA0000001, dev.FSID, TerminalCmd.Check, 5, 6, buffer).GetByteArray();
-                var frame = dev.Compress2((byte[])blk.Clone());
+                var frame = dev.Compress((byte[])blk.Clone());
                 Assert.Equal(new[] { 0, frame.Length - 1 }, Enumerable.Range(0, frame.Length).Where(i => frame[i] == 2 || frame[i] == 3));
                 Assert.Equal(blk.Skip(2), dev.Decompress(frame).Skip(2));
 
                 blk[16] ^= 1;                                                   // Data1 changed, CRC kept
-                var ex = Assert.ThrowsAny<Exception>(() => dev.ReceiveRaw(dev.Compress2(blk)));
+                var ex = Assert.ThrowsAny<Exception>(() => dev.ReceiveRaw(dev.Compress(blk)));
                 Assert.Contains("CRC Error", ex.Message);
             }
         }

@@ -65,10 +65,10 @@ namespace dorvaRia
                 CrestronConsole.ConsoleCommandResponse("{0}: {1}\r\n", c1.Cmd, c1.Hlp);
         }
 
-        public void Add(string cmdTxt2, string hlp2, Action<string> act2)
+        public void Add(string cmd, string hlp, Action<string> act)
         {
             // Throws on a duplicate name, including ones differing only in case.
-            Cmds.Add(cmdTxt2.ToLower(), new CmdHlpAct(cmdTxt2, hlp2, act2));
+            Cmds.Add(cmd.ToLower(), new CmdHlpAct(cmd, hlp, act));
         }
 
 

@@ -201,8 +201,8 @@ namespace dorvaRia.Controller
 
             Add((CDevice d) =>
             {
-                List<usrFinger> list = new List<usrFinger>();
-                List<usrFinger> list1 = new List<usrFinger>();
+                List<usrFinger> uploads = new List<usrFinger>();
+                List<usrFinger> cardSets = new List<usrFinger>();
                 // Actions are built in a separate list and enqueued on the device at run time,
                 // because the work depends on the database just read.
                 CActivityItems actions = new CActivityItems(d);
@@ -250,7 +250,7 @@ namespace dorvaRia.Controller
                                 }
                                 else
                                 {
-                                    list.Add(new usrFinger() { usr = usr, fingerIx = (uint)i });
+                                    uploads.Add(new usrFinger() { usr = usr, fingerIx = (uint)i });
                                     if (rec != null)
                                     {
                                         ufrs.Remove(rec.UFR.Raw);
@@ -265,7 +265,7 @@ namespace dorvaRia.Controller
                     // least one finger already matched; slot index 10 marks "send the RFID", 0
                     // marks "send zero".
                     if (rfid != 0 || !saveFing)
-                        list1.Add(new usrFinger() { usr = usr, fingerIx = (uint)(rfid == 0 ? 0 : 10)});
+                        cardSets.Add(new usrFinger() { usr = usr, fingerIx = (uint)(rfid == 0 ? 0 : 10)});
                     uint userUfr = usr.GetUFR(15u);
                     // The user's own record (slot 15) is kept only when one of their fingers is
                     // already current on the reader; otherwise it stays in the deletion set.
@@ -301,16 +301,16 @@ namespace dorvaRia.Controller
                     }
                 }
                 Utils.LogDebug("Handling finger additions");
-                foreach (usrFinger tuple in list)
+                foreach (usrFinger uf in uploads)
                 {
-                    Utils.LogDebugFormatted("Loading User {0} finger {1}", tuple.usr.Mod.Name, tuple.fingerIx);
-                    actions.AddDeviceAddFinger(tuple.usr, (ushort)tuple.fingerIx, false);
+                    Utils.LogDebugFormatted("Loading User {0} finger {1}", uf.usr.Mod.Name, uf.fingerIx);
+                    actions.AddDeviceAddFinger(uf.usr, (ushort)uf.fingerIx, false);
                 }
-                foreach (usrFinger tuple in list1)
+                foreach (usrFinger uf in cardSets)
                 {
-                    ulong rfid = tuple.fingerIx == 0 ? 0 : tuple.usr.Mod.RFID;
-                    Utils.LogDebugFormatted("Setting RFID to {0} for user {1}", rfid, tuple.usr.Mod.Name);
-                    actions.AddSetRFID(tuple.usr, rfid, false);
+                    ulong rfid = uf.fingerIx == 0 ? 0 : uf.usr.Mod.RFID;
+                    Utils.LogDebugFormatted("Setting RFID to {0} for user {1}", rfid, uf.usr.Mod.Name);
+                    actions.AddSetRFID(uf.usr, rfid, false);
                 }
                 // The last queued action clears SyncState, so the flag stays set until every
                 // delete and upload has run; with nothing to do it is cleared at once.
