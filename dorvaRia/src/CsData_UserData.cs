@@ -160,10 +160,9 @@ namespace dorvaRia {
 		#region Methods
 		public uint SetData(ushort ix0,ref CsData data) {
 			try {
-				var ix = ix0;
 				// ix0 is a 1-based index into data.Users. Zero or an index past the end resets the
 				// editor and returns 0.
-				if (ix == 0 || ix > data.Users.Length) {
+				if (ix0 == 0 || ix0 > data.Users.Length) {
 					Reset();
 					return u0;
 					}

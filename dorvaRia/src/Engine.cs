@@ -294,10 +294,9 @@ public class Engine : PBase
             // Clamps the stored 1-based index into 1..Devices.Count. A stored 0 reads as 1, and a
             // value past the end reads as the last device. With no devices the result is 0, which
             // ScanDeviceName turns into an empty name.
-            var op = DB.ScanDevice <= Devices.Count
+            return (ushort)(DB.ScanDevice <= Devices.Count
                      ? (DB.ScanDevice > 0 ? DB.ScanDevice : 1)
-                     : Devices.Count;
-            return (ushort)op;
+                     : Devices.Count);
             }
         set
             {
@@ -971,8 +970,7 @@ public class Engine : PBase
             // and the to time in bits 0-11. Bits above each field's width are dropped. For
             // example, days 0x7f, from 800 and to 1700 give 0x7F3206A4. The UserGetSchedule
             // console command unpacks it with the same shifts.
-            var sc = ((usr.Mod.DaysFlag & 0xff) << 24) | ((usr.Mod.FromHHMM & 0xfff) << 12) | (usr.Mod.ToHHMM & 0xfff);
-            return (uint)sc;
+            return (uint)(((usr.Mod.DaysFlag & 0xff) << 24) | ((usr.Mod.FromHHMM & 0xfff) << 12) | (usr.Mod.ToHHMM & 0xfff));
             }
         catch (Exception e) { Utils.ErrorLogExceptionFormatted(e, "UserGetSchedule({0})", userID); }
         return 0;
@@ -1003,7 +1001,6 @@ public class Engine : PBase
             }
         catch (Exception e) { Utils.ErrorLogException("Engine.Enter.CsLastScan", e); }
 
-        Exception ex = null;
         try
             {
             var message = String.Format("***{0} Door[{1}] {2} User {3} Finger[{4}] Mask[{5}]",
@@ -1033,11 +1030,7 @@ public class Engine : PBase
                                             usr == null ? "UNKNOWN" : ("<FONT color=\"#80ff80\">" + usr.Mod.Name + "</FONT>"),
                                             fngIx < 0 | fngIx >= CUser.FingerLbl.Length ? "" : CUser.FingerLbl[fngIx]));
             }
-        catch (Exception e) { ex = e; }
-        if (ex != null)
-            {
-            Utils.ErrorLogException("Engine.Enter", ex);
-            }
+        catch (Exception e) { Utils.ErrorLogException("Engine.Enter", e); }
         }
 
     /// <summary>

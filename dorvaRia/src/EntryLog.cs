@@ -34,7 +34,7 @@ namespace dorvaRia
 
         public UInt16 EntryNext()
         {
-            PageTop = (UInt16)Math.Max(0, Math.Min(TotEntries - TOT_PAGE, PageTop + 1)); ;
+            PageTop = (UInt16)Math.Max(0, Math.Min(TotEntries - TOT_PAGE, PageTop + 1));
             return HasPrevNext();
         }
 

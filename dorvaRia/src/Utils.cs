@@ -103,8 +103,7 @@ namespace dorvaRia {
 			// Zero needs its own case, because the mask loop below would never find a non-zero
 			// byte and would never end.
 			if (val == 0) {
-				var res = new byte[] {0};
-				return res;
+				return new byte[] {0};
 				}
 			int n = 8;
 			// Drops leading zero bytes, so the array is minimal, e.g. 0x0102 gives {0x01, 0x02}.

@@ -117,9 +117,7 @@ namespace dorvaRia.Controller
 		{
 			if (Mod.Fingers[fingerIx] == null || !Mod.Devices.Contains(dev.Model.Serial))
 				return;
-			MFinger finger = Mod.Fingers[fingerIx];
-
-			finger.FunctionMask64 = mask;
+			Mod.Fingers[fingerIx].FunctionMask64 = mask;
 		}
 		public byte[] GetFingerData(uint fingerIx)
 		{
@@ -181,7 +179,7 @@ namespace dorvaRia.Controller
 			for (int i = 0; i < 11; i++)
 				if (Mod.Fingers[i] != null)
 				{
-					sb.AppendFormat(", {0}{1}[{2}]", FingerLbl[i], (int)i,
+					sb.AppendFormat(", {0}{1}[{2}]", FingerLbl[i], i,
 						Mod.Fingers[i].FunctionMask64
 	                   );
            }

@@ -169,7 +169,7 @@ namespace dorvaRia.Protocol
             {
                 CrestronConsole.PrintLine("{0:HH:mm:ss.fff} {1}->{2}: {3}/{4} ENC[{5:X2}] nData1[{6}] nData2[{7}] buf[{8}] {9}",
                     Engine.Now, (TCmd.HasValue ? "RCV " : "SND ") + SrcID, DestID,
-                    (Controller.BlockCmds2) (byte) BlockCmd,
+                    (Controller.BlockCmds2)BlockCmd,
                     TCmd.HasValue ? TCmd.ToString() : SCmd.ToString(), encryption, Data1, Data2,
                     Buffer.Length, Utils.ToHex(0, Math.Max(20, Engine.TRACE_TXRX_LEN), Buffer));
             }
