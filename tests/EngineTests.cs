@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs C to O: the engine module as the host joins it, with stand-in readers on its bus.
+    /// What the engine module does, as the host joins it, with stand-in readers on its bus.
     /// </summary>
     public class EngineTests
     {

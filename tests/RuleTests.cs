@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules and error paths that the engine's jobs rest on.
+    /// The rules and error paths that the engine's work rests on.
     /// </summary>
     public class RuleTests
     {
