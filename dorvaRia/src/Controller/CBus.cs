@@ -330,7 +330,7 @@ namespace dorvaRia.Controller
 
         public string Compress(byte[] data)
         {
-            int ix = 14;
+            int ix = CDevice.SHORT_LENGTH;
 
             var sr = this.msCompress.Reset();
 
@@ -338,7 +338,7 @@ namespace dorvaRia.Controller
 
             sr.Write(data, 0, ix);
 
-            for (ix = 14; ix < data.Length; ix++)
+            for (ix = CDevice.SHORT_LENGTH; ix < data.Length; ix++)
             {
                 if (data[ix] == AbstractBlock.BlockStartByte || data[ix] == AbstractBlock.BlockEndByte || data[ix] == AbstractBlock.BlockEscapeByte)
                 {
